@@ -1,0 +1,306 @@
+using System;
+using System.Windows.Forms;
+using GTA;
+using GTA.Native;
+
+namespace Bandits
+{
+    /// <summary>
+    /// Runs once a second while a war is on: it drives the SWAT officers, releases far-off mission
+    /// peds and brings in armoured vans of officers.
+    /// </summary>
+    public class RealBands3 : Script
+    {
+        public Ped NewCop;
+        /// <summary>
+        /// Static, so only the most recent van is tracked; when a new one spawns, the old one is no
+        /// longer tracked here.
+        /// </summary>
+        public static Vehicle SWAT1;
+        public RealBands3()
+        {
+            Tick += First;
+            Interval = 1000;
+        }
+
+        void First(object sender, EventArgs e)
+        {
+            if (RealBands.war)
+            {
+                if (Exists(Player.Character) && Player.Character != null)
+                {
+                    try
+                    {
+                        // Idle officers on foot within 70 units are sent to fight. Those with
+                        // rocket launchers are left alone. Errors from vanished peds are swallowed
+                        // so the rest of the tick still runs.
+                        foreach (Ped cop in World.GetPeds(World.GetGroundPosition(Player.Character.Position), 70.0f))
+                        {
+                            if (Exists(cop) && cop.Model == "M_Y_Swat")
+                            {
+                                if (!cop.isInVehicle() && !cop.isInCombat && cop.Weapons.Current != Weapon.Heavy_RocketLauncher)
+                                {
+                                    cop.SenseRange = 200;
+                                    cop.Task.FightAgainstHatedTargets(120.0f);
+                                }
+                            }
+                        }
+                    }
+                    catch
+                    {
+                    }
+                    try
+                    {
+                        foreach (Ped peds in World.GetAllPeds())
+                        {
+                            // Criminals are excluded, so bandits stay pinned. Other mission peds
+                            // more than 70 units away are released so the ped count does not keep
+                            // growing.
+                            if (Exists(peds) && peds != Player.Character && peds.RelationshipGroup != RelationshipGroup.Criminal && peds.isRequiredForMission)
+                            {
+                                if (peds.isAliveAndWell && peds.Position.DistanceTo(Player.Character.Position) > 70.0f)
+                                {
+                                    peds.isRequiredForMission = false;
+                                    peds.NoLongerNeeded();
+                                }
+                                // Mission peds on this side are put out when they catch fire from
+                                // the Molotovs in the fight.
+                                if (peds.isOnFire || peds.HasBeenDamagedBy(Weapon.Thrown_Molotov))
+                                {
+                                    Function.Call("EXTINGUISH_CHAR_FIRE", peds);
+                                }
+                            }
+                        }
+                    }
+                    catch
+                    {
+                    }
+                    Ped[] cops = World.GetAllPeds("M_Y_Swat");
+                    if (!Exists(Player.Character)) return;
+                    // A van spawns when none is tracked or fewer than 8 officers exist. Each van
+                    // brings 4 officers.
+                    if (!Exists(SWAT1) || cops.Length < 8)
+                    {
+                        Vector3 position = World.GetNextPositionOnStreet(Player.Character.Position.Around(120.0f));
+                        // Point about 120 units out; it is used only when more than 80 units away
+                        // and off screen, otherwise the next tick tries again.
+                        if (position.DistanceTo2D(Player.Character.Position) > 80.0f && Exists(Game.CurrentCamera) && !Game.CurrentCamera.isSphereVisible(position, 2.0f))
+                        {
+                            switch (RealBands.random.Next(2))
+                            {
+                                case 0:
+                                    SWAT1 = World.CreateVehicle("pstockade", position);
+                                    break;
+                                case 1:
+                                    SWAT1 = World.CreateVehicle("nstockade", position);
+                                    break;
+                                default:
+                                    SWAT1 = World.CreateVehicle("pstockade", position);
+                                    break;
+                            }
+                            while (!Exists(SWAT1))
+                            {
+                                Wait(10);
+                            }
+                            if (!Exists(SWAT1) || SWAT1 == null) return;
+                            // Raises van health well above normal so it survives the explosions.
+                            SWAT1.Health += 50000;
+                            // MakeProofTo's third flag is set, so the van is proof to that one
+                            // type of damage.
+                            SWAT1.MakeProofTo(false, false, true, false, false);
+                            SWAT1.isRequiredForMission = true;
+                            SWAT1.SirenActive = true; SWAT1.AllowSirenWithoutDriver = true;
+                            SWAT1.PlaceOnNextStreetProperly();
+                            NewCop = SWAT1.CreatePedOnSeat(VehicleSeat.Driver, "M_Y_Swat", RelationshipGroup.Cop);
+                            while (!Exists(NewCop))
+                            {
+                                Wait(10);
+                            }
+                            if (!Exists(SWAT1) || !Exists(NewCop) || NewCop == null) return;
+                            NewCop.RelationshipGroup = RelationshipGroup.Cop;
+                            NewCop.ChangeRelationship(RelationshipGroup.Criminal, Relationship.Hate);
+                            NewCop.ChangeRelationship(RelationshipGroup.Player, Relationship.Companion);
+                            NewCop.isRequiredForMission = true;
+                            NewCop.CantBeDamagedByRelationshipGroup(RelationshipGroup.Cop, true);
+                            NewCop.Skin.SetPropIndex(PedProp.Hat, 0);
+                            // make them tough
+                            NewCop.Health = 900;
+                            NewCop.Armor = 1000;
+                            Function.Call("SET_CHAR_SHOOT_RATE", NewCop, 100);
+                            NewCop.Accuracy = 100;
+                            DecisionMaker Copmaker;
+                            // One combat decision maker is loaded and applied to all four
+                            // officers.
+                            Copmaker = DecisionMaker.LoadCombat(DecisionMaker.CombatTemplate.Cop);
+                            Copmaker.ApplyTo(NewCop);
+                            Copmaker.Dispose();
+                            NewCop.Weapons.RemoveAll();
+                            NewCop.Weapons.DesertEagle.Ammo = 1500;
+                            NewCop.Weapons.SniperRifle_M40A1.Ammo = 600;
+                            NewCop.Task.AlwaysKeepTask = true;
+                            // Each seat gets the same setup; only the weapon mix changes. Rear
+                            // seats get an M4 two times in three, a sniper rifle one time in
+                            // three.
+                            NewCop = SWAT1.CreatePedOnSeat(VehicleSeat.LeftRear, "M_Y_Swat", RelationshipGroup.Cop);
+                            while (!Exists(NewCop))
+                            {
+                                Wait(10);
+                            }
+                            if (!Exists(SWAT1) || !Exists(NewCop) || NewCop == null) return;
+                            NewCop.RelationshipGroup = RelationshipGroup.Cop;
+                            NewCop.ChangeRelationship(RelationshipGroup.Criminal, Relationship.Hate);
+                            NewCop.ChangeRelationship(RelationshipGroup.Player, Relationship.Companion);
+                            NewCop.isRequiredForMission = true;
+                            NewCop.CantBeDamagedByRelationshipGroup(RelationshipGroup.Cop, true);
+                            NewCop.Skin.SetPropIndex(PedProp.Hat, 0);
+                            // make them tough
+                            NewCop.Health = 900;
+                            NewCop.Armor = 1000;
+                            Function.Call("SET_CHAR_SHOOT_RATE", NewCop, 100);
+                            NewCop.Accuracy = 100;
+                            Copmaker.ApplyTo(NewCop); Copmaker.Dispose();
+                            NewCop.Weapons.RemoveAll();
+                            NewCop.Weapons.Glock.Ammo = 1500;
+                            switch (RealBands.random.Next(3))
+                            {
+                                case 0:
+                                    NewCop.Weapons.AssaultRifle_M4.Ammo = 600;
+                                    break;
+                                case 1:
+                                    NewCop.Weapons.AssaultRifle_M4.Ammo = 600;
+                                    break;
+                                case 2:
+                                    NewCop.Weapons.SniperRifle_M40A1.Ammo = 600;
+                                    break;
+                                default:
+                                    NewCop.Weapons.AssaultRifle_M4.Ammo = 600;
+                                    break;
+                            }
+                            NewCop.Task.AlwaysKeepTask = true;
+                            NewCop = SWAT1.CreatePedOnSeat(VehicleSeat.RightRear, "M_Y_Swat", RelationshipGroup.Cop);
+                            while (!Exists(NewCop))
+                            {
+                                Wait(10);
+                            }
+                            if (!Exists(SWAT1) || !Exists(NewCop) || NewCop == null) return;
+                            NewCop.RelationshipGroup = RelationshipGroup.Cop;
+                            NewCop.ChangeRelationship(RelationshipGroup.Criminal, Relationship.Hate);
+                            NewCop.ChangeRelationship(RelationshipGroup.Player, Relationship.Companion);
+                            NewCop.isRequiredForMission = true;
+                            NewCop.CantBeDamagedByRelationshipGroup(RelationshipGroup.Cop, true);
+                            NewCop.Skin.SetPropIndex(PedProp.Hat, 0);
+                            // make them tough
+                            NewCop.Health = 900;
+                            NewCop.Armor = 1000;
+                            Function.Call("SET_CHAR_SHOOT_RATE", NewCop, 100);
+                            NewCop.Accuracy = 100;
+                            Copmaker.ApplyTo(NewCop); Copmaker.Dispose();
+                            NewCop.Weapons.RemoveAll();
+                            NewCop.Weapons.Glock.Ammo = 1500;
+                            switch (RealBands.random.Next(3))
+                            {
+                                case 0:
+                                    NewCop.Weapons.AssaultRifle_M4.Ammo = 600;
+                                    break;
+                                case 1:
+                                    NewCop.Weapons.AssaultRifle_M4.Ammo = 600;
+                                    break;
+                                case 2:
+                                    NewCop.Weapons.SniperRifle_M40A1.Ammo = 600;
+                                    break;
+                                default:
+                                    NewCop.Weapons.AssaultRifle_M4.Ammo = 600;
+                                    break;
+                            }
+                            NewCop.Task.AlwaysKeepTask = true;
+                            NewCop = SWAT1.CreatePedOnSeat(VehicleSeat.RightFront, "M_Y_Swat", RelationshipGroup.Cop);
+                            while (!Exists(NewCop))
+                            {
+                                Wait(10);
+                            }
+                            if (!Exists(SWAT1) || !Exists(NewCop) || NewCop == null) return;
+                            NewCop.RelationshipGroup = RelationshipGroup.Cop;
+                            NewCop.ChangeRelationship(RelationshipGroup.Criminal, Relationship.Hate);
+                            NewCop.ChangeRelationship(RelationshipGroup.Player, Relationship.Companion);
+                            NewCop.isRequiredForMission = true;
+                            NewCop.CantBeDamagedByRelationshipGroup(RelationshipGroup.Cop, true);
+                            NewCop.Skin.SetPropIndex(PedProp.Hat, 0);
+                            // make them tough
+                            NewCop.Health = 900;
+                            NewCop.Armor = 1000;
+                            Function.Call("SET_CHAR_SHOOT_RATE", NewCop, 100);
+                            NewCop.Accuracy = 100;
+                            Copmaker.ApplyTo(NewCop); Copmaker.Dispose();
+                            NewCop.Weapons.RemoveAll();
+                            NewCop.Weapons.Glock.Ammo = 1500;
+                            // The front passenger gets a sniper rifle two times in three.
+                            switch (RealBands.random.Next(3))
+                            {
+                                case 0:
+                                    NewCop.Weapons.AssaultRifle_M4.Ammo = 600;
+                                    break;
+                                case 1:
+                                    NewCop.Weapons.SniperRifle_M40A1.Ammo = 600;
+                                    break;
+                                case 2:
+                                    NewCop.Weapons.SniperRifle_M40A1.Ammo = 600;
+                                    break;
+                                default:
+                                    NewCop.Weapons.AssaultRifle_M4.Ammo = 600;
+                                    break;
+                            }
+                            NewCop.Task.AlwaysKeepTask = true;
+                            // Gives the crew time to settle before the driver is told to head to a
+                            // point within 20 units of the player at speed 30.
+                            Wait(3000);
+                            if (!Exists(SWAT1)) return;
+                            if (!Exists(Player.Character)) return;
+                            if (Exists(SWAT1) && Exists(SWAT1.GetPedOnSeat(VehicleSeat.Driver)))
+                            {
+                                SWAT1.GetPedOnSeat(VehicleSeat.Driver).Task.DriveTo(Player.Character.Position.Around(20), 30, false);
+                            }
+                        }
+                    }
+                    // Once the van is within 35 units, it is slowed by 1 per 10 ms down to 5, then
+                    // the crew gets out. This can happen again on later ticks while it stays
+                    // close.
+                    if (Exists(Player.Character) && Exists(SWAT1) && (SWAT1.Position.DistanceTo(Player.Character.Position) < 35))
+                    {
+                        if (Exists(SWAT1.GetPedOnSeat(VehicleSeat.Driver)))
+                        {
+                            while (Exists(SWAT1) && SWAT1.Speed > 5.0f)
+                            {
+                                SWAT1.Speed -= 1.0f;
+                                Wait(10);
+                            }
+                            if (Exists(SWAT1) && Exists(SWAT1.GetPedOnSeat(VehicleSeat.Driver)))
+                            {
+                                Ped cop = SWAT1.GetPedOnSeat(VehicleSeat.Driver);
+                                cop.Task.LeaveVehicle();
+                                Wait(100);
+                            }
+                            if (Exists(SWAT1) && Exists(SWAT1.GetPedOnSeat(VehicleSeat.RightFront)))
+                            {
+                                Ped cop2 = SWAT1.GetPedOnSeat(VehicleSeat.RightFront);
+                                cop2.Task.LeaveVehicle();
+                                Wait(50);
+                            }
+                            if (Exists(SWAT1) && Exists(SWAT1.GetPedOnSeat(VehicleSeat.RightRear)))
+                            {
+                                Ped cop3 = SWAT1.GetPedOnSeat(VehicleSeat.RightRear);
+                                cop3.Task.LeaveVehicle();
+                                Wait(90);
+                            }
+                            if (Exists(SWAT1) && Exists(SWAT1.GetPedOnSeat(VehicleSeat.LeftRear)))
+                            {
+                                Ped cop4 = SWAT1.GetPedOnSeat(VehicleSeat.LeftRear);
+                                cop4.Task.LeaveVehicle();
+                                Wait(90);
+                            }
+                        }
+                    }
+                }
+            }
+        }
+    }
+}
