@@ -57,7 +57,7 @@ namespace GTA
             var graphics = new Graphics();
             foreach (Script script in scripts.ToArray()) script.Draw(graphics);
             if (!graphics.text.SequenceEqual(LastFrame))
-                Show("screen: " + (graphics.text.Count == 0 ? "(nothing)" : string.Join(" | ", graphics.text)));
+                Show("screen: " + (graphics.text.Count == 0 ? "(nothing)" : string.Join(" | ", graphics.text).Replace("\n", " ")));
             LastFrame = graphics.text;
         }
 
