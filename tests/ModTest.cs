@@ -47,6 +47,12 @@ namespace Bandits.Tests
             ScriptHost.Run(ms);
         }
 
+        /// <summary>Runs frames until done() holds or ms of game time have passed.</summary>
+        protected static void RunUntil(Func<bool> done, int ms)
+        {
+            for (long end = ScriptHost.Time + ms; !done() && ScriptHost.Time < end;) ScriptHost.Run(ScriptHost.FrameTime);
+        }
+
         protected static bool Drawn(string text) => ScriptHost.LastFrame.Any(line => line.Contains(text));
 
         /// <summary>Starts the scripts, saves K as the start key through the setup menu and starts the war.</summary>

@@ -43,7 +43,7 @@ namespace Bandits.Tests
         public void BanditHurtBeforeTheThrowDropsTheCan()
         {
             StartWar(100);
-            while (RealBands.Bands.Count == 0) ScriptHost.Run(ScriptHost.FrameTime);
+            RunUntil(() => RealBands.Bands.Count > 0, 5000);
             Ped bandit = RealBands.Bands[0];
             bandit.Damage(10, Weapon.Rifle_AK47);
             ScriptHost.Run(6000);
