@@ -33,7 +33,10 @@ static class Program
                 else if (words[0] == "car" && words.Length == 4) World.CreateVehicle(words[1], Point(words));
                 else if (line.Trim() == "shoot") ScriptHost.Shoot();
                 else if (line.Trim() == "die") ScriptHost.Player.Character.Damage(ScriptHost.Player.Character.Health, Weapon.Misc_AnyWeapon);
-                else if (line.Trim() == "board" && !ScriptHost.Board()) Console.WriteLine("no militant on foot or no empty car to board");
+                else if (line.Trim() == "board")
+                {
+                    if (!ScriptHost.Board()) Console.WriteLine("no militant on foot or no empty car to board");
+                }
                 else throw new FormatException();
                 ScriptHost.Run(ScriptHost.FrameTime);
             }

@@ -55,7 +55,7 @@ namespace GTA
         public bool CanBeDraggedOutOfVehicle { get; set; }
         public bool CanBeShotInVehicle { get; internal set; }
         public bool isOnFire { get; set; }
-        public bool isGettingIntoAVehicle { get; set; }
+        public bool isGettingIntoAVehicle { get; }
         public Dictionary<RelationshipGroup, Relationship> Relationships { get; } = new Dictionary<RelationshipGroup, Relationship>();
         /// <summary>The groups that can't damage this ped.</summary>
         public List<RelationshipGroup> ImmuneTo { get; } = new List<RelationshipGroup>();
@@ -203,7 +203,7 @@ namespace GTA
         internal readonly Dictionary<Weapon, int> ammo = new Dictionary<Weapon, int>();
         internal Weapon current = Weapon.Unarmed;
 
-        public PedWeapon this[Weapon type] => new PedWeapon(this, type);
+        internal PedWeapon this[Weapon type] => new PedWeapon(this, type);
         public PedWeapon Current => this[current];
         public PedWeapon Knife => this[Weapon.Melee_Knife];
         public PedWeapon BaseballBat => this[Weapon.Melee_BaseballBat];
