@@ -48,7 +48,7 @@ namespace GTA
         public float SenseRange { get; set; }
         public int Accuracy { get; set; }
         public int Money { get; set; }
-        public int ShootRate { get; internal set; }
+        internal int ShootRate { get; set; }
         public bool isRequiredForMission { get; set; }
         public bool BlockPermanentEvents { get; set; }
         public bool WillUseCarsInCombat { get; set; }

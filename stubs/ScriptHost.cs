@@ -88,7 +88,7 @@ namespace GTA
         }
 
         /// <summary>Writes what the game would show, with the game time.</summary>
-        public static void Show(string text) => Console.WriteLine("[{0,8:0.00}s] {1}", Time / 1000.0, text);
+        internal static void Show(string text) => Console.WriteLine("[{0,8:0.00}s] {1}", Time / 1000.0, text);
 
         /// <summary>The player's gunfire: kills every living Criminal-group ped within 100 units.</summary>
         public static void Shoot()

@@ -119,7 +119,7 @@ namespace GTA
     public static class Game
     {
         /// <summary>The camera sees a sphere that comes within this distance of the player.</summary>
-        public const float ViewDistance = 50f;
+        internal const float ViewDistance = 50f;
         public static Size Resolution => new Size(1920, 1080);
         public static float WantedMultiplier { get; set; }
         /// <summary>Set by SET_MAX_WANTED_LEVEL.</summary>
@@ -193,7 +193,7 @@ namespace GTA
     {
         readonly string name;
 
-        public Model(string name) { this.name = name; }
+        Model(string name) { this.name = name; }
         public static implicit operator Model(string name) => new Model(name);
         public static bool operator ==(Model a, Model b) => string.Equals(a?.name, b?.name, StringComparison.OrdinalIgnoreCase);
         public static bool operator !=(Model a, Model b) => !(a == b);
