@@ -142,8 +142,7 @@ namespace GTA
             ped.moveTarget = null;
         }
 
-        public void FightAgainstHatedTargets(float radius) => Give("FightAgainstHatedTargets", null);
-        public void FightAgainstHatedTargets(float radius, int duration) => Give("FightAgainstHatedTargets", null);
+        public void FightAgainstHatedTargets(float radius, int duration = -1) => Give("FightAgainstHatedTargets", null);
         public void FightAgainst(Ped target, int duration) => Give("FightAgainst", target);
         public void ShootAt(Ped target, ShootMode mode, int duration) => Give("ShootAt", target);
         public void TurnTo(Ped target) => Give("TurnTo", target);
@@ -255,11 +254,10 @@ namespace GTA
         public int ModelIndex { get; private set; }
         public int TextureIndex { get; private set; }
 
-        public bool ChangeIfValid(int model, int texture)
+        public void ChangeIfValid(int model, int texture)
         {
             ModelIndex = model;
             TextureIndex = texture;
-            return true;
         }
     }
 }

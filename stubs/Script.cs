@@ -84,7 +84,7 @@ namespace GTA
         readonly string path;
         readonly Dictionary<string, string> values = new Dictionary<string, string>();
 
-        public ScriptSettings(string path)
+        internal ScriptSettings(string path)
         {
             this.path = path;
             Load();
