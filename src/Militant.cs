@@ -42,22 +42,23 @@ namespace Bandits
                         Game.WantedMultiplier = 0f;
                         Function.Call("SET_MAX_WANTED_LEVEL", 0);
                         // ChangeIfValid may not apply on the first try, so each clothing slot is
-                        // retried every 10 ms until the model and texture both match.
-                        while (Player.Skin.Component.UpperBody.ModelIndex != 12 || Player.Skin.Component.UpperBody.TextureIndex != 0)
+                        // retried every 10 ms until the model and texture both match, for at most a
+                        // second: a player model without that variant keeps its own.
+                        for (int tries = 0; tries < 100 && (Player.Skin.Component.UpperBody.ModelIndex != 12 || Player.Skin.Component.UpperBody.TextureIndex != 0); tries++)
                         {
                             Player.Skin.Component.UpperBody.ChangeIfValid(12, 0);
                             Wait(10);
                         }
-                        while (Player.Skin.Component.LowerBody.ModelIndex != 7 || !(Player.Skin.Component.LowerBody.TextureIndex == 1))
+                        for (int tries = 0; tries < 100 && (Player.Skin.Component.LowerBody.ModelIndex != 7 || !(Player.Skin.Component.LowerBody.TextureIndex == 1)); tries++)
                         {
                             Player.Skin.Component.LowerBody.ChangeIfValid(7, 1);
                             Wait(10);
                         }
-                        while (Player.Skin.Component.Hand.ModelIndex != 1 || Player.Skin.Component.Hand.TextureIndex != 0)
+                        for (int tries = 0; tries < 100 && (Player.Skin.Component.Hand.ModelIndex != 1 || Player.Skin.Component.Hand.TextureIndex != 0); tries++)
                         {
                             Player.Skin.Component.Hand.ChangeIfValid(1, 0); Wait(10);
                         }
-                        while (Player.Skin.Component.Bags.ModelIndex != 2 || Player.Skin.Component.Bags.TextureIndex != 0)
+                        for (int tries = 0; tries < 100 && (Player.Skin.Component.Bags.ModelIndex != 2 || Player.Skin.Component.Bags.TextureIndex != 0); tries++)
                         {
                             Player.Skin.Component.Bags.ChangeIfValid(2, 0); Wait(10);
                         }
@@ -73,6 +74,8 @@ namespace Bandits
                         Wait(3000);
                         if (!Exists(Player.Character)) return;
                         Vector3 nextPosition;
+                        // Street lookups and the run-to task depend on path nodes being loaded.
+                        Game.LoadAllPathNodes = true;
                         // Picks a street node about 60 units away and retries while it is closer
                         // than 40 units and on screen, so the bandit appears out of view. If the
                         // character or the camera is gone, the loop stops and takes the current
@@ -83,11 +86,10 @@ namespace Bandits
                         }
                         while (Exists(Player.Character) && nextPosition.DistanceTo2D(Player.Character.Position) < 40 && Exists(Game.CurrentCamera) &&
                             Game.CurrentCamera.isSphereVisible(nextPosition, 2.0f));
-                        // Street lookups and the run-to task depend on path nodes being loaded.
-                        Game.LoadAllPathNodes = true;
                         Ped bandit = World.CreatePed(RealBands.pedsband[RealBands.random.Next(RealBands.pedsband.Count)], nextPosition, RelationshipGroup.Criminal);
                         // Creation can be asynchronous; the wait is repeated until the ped exists.
-                        while (!Exists(bandit))
+                        // A failed creation gives null, which is not waited for.
+                        while (bandit != null && !Exists(bandit))
                         {
                             Wait(10);
                         }
@@ -129,7 +131,7 @@ namespace Bandits
                             // done.
                             bandit.BlockPermanentEvents = true;
                             GTA.Object explosive = World.CreateObject("cj_gas_canz", bandit.Position.Around(2.0f));
-                            while (!Exists(explosive)) { Wait(10); }
+                            while (explosive != null && !Exists(explosive)) { Wait(10); }
                             if (Exists(explosive) && Exists(bandit))
                             {
                                 // The offset and rotation place the can in the right hand for the

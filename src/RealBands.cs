@@ -280,9 +280,8 @@ namespace Bandits
                                             ped.Health = 400;
                                             ped.Armor = 500;
                                             // Cases 0 and 1 both give a shotgun, so that weapon
-                                            // comes up twice as often. Case 5 only selects a pool
-                                            // cue without granting ammo, and default cannot be
-                                            // reached with Next(7).
+                                            // comes up twice as often. Case 5 gives a pool cue, and
+                                            // default cannot be reached with Next(7).
                                             switch (random.Next(7))
                                             {
                                                 case 0:
@@ -301,7 +300,7 @@ namespace Bandits
                                                     ped.Weapons.BaseballBat.Ammo = 1;
                                                     break;
                                                 case 5:
-                                                    ped.Weapons.Select(GTA.Weapon.Melee_PoolCue);
+                                                    ped.Weapons[GTA.Weapon.Melee_PoolCue].Ammo = 1;
                                                     break;
                                                 case 6:
                                                     ped.Weapons.Knife.Ammo = 1;
@@ -514,9 +513,9 @@ namespace Bandits
                                         break;
                                     }
 
-                                    // Waits one frame per pass until the list is empty. Only
-                                    // existing peds are removed here, so a ped that no longer
-                                    // exists never leaves the list and the loop does not end.
+                                    // Waits one frame per pass until the list is empty. Existing
+                                    // peds are released first; every entry leaves the list with
+                                    // its blip.
                                     for (; Bands.Count > 0; Wait(0))
                                     {
                                         for (int i = 0; i < Bands.Count; i++)
@@ -525,10 +524,10 @@ namespace Bandits
                                             {
                                                 Bands[i].isRequiredForMission = false;
                                                 Bands[i].NoLongerNeeded();
-                                                Bandsblip[i].Delete();
-                                                Bandsblip.Remove(Bandsblip[i]);
-                                                Bands.Remove(Bands[i]);
                                             }
+                                            Bandsblip[i].Delete();
+                                            Bandsblip.Remove(Bandsblip[i]);
+                                            Bands.Remove(Bands[i]);
                                         }
                                     }
                                     foreach (Vehicle vehicle in World.GetAllVehicles())

@@ -98,7 +98,7 @@ namespace Bandits
                                     SWAT1 = World.CreateVehicle("pstockade", position);
                                     break;
                             }
-                            while (!Exists(SWAT1))
+                            while (SWAT1 != null && !Exists(SWAT1))
                             {
                                 Wait(10);
                             }
@@ -112,7 +112,7 @@ namespace Bandits
                             SWAT1.SirenActive = true; SWAT1.AllowSirenWithoutDriver = true;
                             SWAT1.PlaceOnNextStreetProperly();
                             NewCop = SWAT1.CreatePedOnSeat(VehicleSeat.Driver, "M_Y_Swat", RelationshipGroup.Cop);
-                            while (!Exists(NewCop))
+                            while (NewCop != null && !Exists(NewCop))
                             {
                                 Wait(10);
                             }
@@ -129,11 +129,10 @@ namespace Bandits
                             Function.Call("SET_CHAR_SHOOT_RATE", NewCop, 100);
                             NewCop.Accuracy = 100;
                             DecisionMaker Copmaker;
-                            // One combat decision maker is loaded and applied to all four
-                            // officers.
+                            // One combat decision maker is loaded, applied to all four officers
+                            // and disposed once, after the last or when the crew is cut short.
                             Copmaker = DecisionMaker.LoadCombat(DecisionMaker.CombatTemplate.Cop);
                             Copmaker.ApplyTo(NewCop);
-                            Copmaker.Dispose();
                             NewCop.Weapons.RemoveAll();
                             NewCop.Weapons.DesertEagle.Ammo = 1500;
                             NewCop.Weapons.SniperRifle_M40A1.Ammo = 600;
@@ -142,11 +141,11 @@ namespace Bandits
                             // seats get an M4 two times in three, a sniper rifle one time in
                             // three.
                             NewCop = SWAT1.CreatePedOnSeat(VehicleSeat.LeftRear, "M_Y_Swat", RelationshipGroup.Cop);
-                            while (!Exists(NewCop))
+                            while (NewCop != null && !Exists(NewCop))
                             {
                                 Wait(10);
                             }
-                            if (!Exists(SWAT1) || !Exists(NewCop) || NewCop == null) return;
+                            if (!Exists(SWAT1) || !Exists(NewCop) || NewCop == null) { Copmaker.Dispose(); return; }
                             NewCop.RelationshipGroup = RelationshipGroup.Cop;
                             NewCop.ChangeRelationship(RelationshipGroup.Criminal, Relationship.Hate);
                             NewCop.ChangeRelationship(RelationshipGroup.Player, Relationship.Companion);
@@ -158,7 +157,7 @@ namespace Bandits
                             NewCop.Armor = 1000;
                             Function.Call("SET_CHAR_SHOOT_RATE", NewCop, 100);
                             NewCop.Accuracy = 100;
-                            Copmaker.ApplyTo(NewCop); Copmaker.Dispose();
+                            Copmaker.ApplyTo(NewCop);
                             NewCop.Weapons.RemoveAll();
                             NewCop.Weapons.Glock.Ammo = 1500;
                             switch (RealBands.random.Next(3))
@@ -178,11 +177,11 @@ namespace Bandits
                             }
                             NewCop.Task.AlwaysKeepTask = true;
                             NewCop = SWAT1.CreatePedOnSeat(VehicleSeat.RightRear, "M_Y_Swat", RelationshipGroup.Cop);
-                            while (!Exists(NewCop))
+                            while (NewCop != null && !Exists(NewCop))
                             {
                                 Wait(10);
                             }
-                            if (!Exists(SWAT1) || !Exists(NewCop) || NewCop == null) return;
+                            if (!Exists(SWAT1) || !Exists(NewCop) || NewCop == null) { Copmaker.Dispose(); return; }
                             NewCop.RelationshipGroup = RelationshipGroup.Cop;
                             NewCop.ChangeRelationship(RelationshipGroup.Criminal, Relationship.Hate);
                             NewCop.ChangeRelationship(RelationshipGroup.Player, Relationship.Companion);
@@ -194,7 +193,7 @@ namespace Bandits
                             NewCop.Armor = 1000;
                             Function.Call("SET_CHAR_SHOOT_RATE", NewCop, 100);
                             NewCop.Accuracy = 100;
-                            Copmaker.ApplyTo(NewCop); Copmaker.Dispose();
+                            Copmaker.ApplyTo(NewCop);
                             NewCop.Weapons.RemoveAll();
                             NewCop.Weapons.Glock.Ammo = 1500;
                             switch (RealBands.random.Next(3))
@@ -214,11 +213,11 @@ namespace Bandits
                             }
                             NewCop.Task.AlwaysKeepTask = true;
                             NewCop = SWAT1.CreatePedOnSeat(VehicleSeat.RightFront, "M_Y_Swat", RelationshipGroup.Cop);
-                            while (!Exists(NewCop))
+                            while (NewCop != null && !Exists(NewCop))
                             {
                                 Wait(10);
                             }
-                            if (!Exists(SWAT1) || !Exists(NewCop) || NewCop == null) return;
+                            if (!Exists(SWAT1) || !Exists(NewCop) || NewCop == null) { Copmaker.Dispose(); return; }
                             NewCop.RelationshipGroup = RelationshipGroup.Cop;
                             NewCop.ChangeRelationship(RelationshipGroup.Criminal, Relationship.Hate);
                             NewCop.ChangeRelationship(RelationshipGroup.Player, Relationship.Companion);

@@ -126,10 +126,10 @@ namespace Bandits
                                                                   if (Exists(swatcop) && swatcop.isAliveAndWell)
                                                                   {
                                                                    swatcop.Weapons.RemoveAll();
+                                                                   // The saved weapon is given back with 600 rounds,
+                                                                   // whatever it had before, and selected.
+                                                                   swatcop.Weapons[copweap].Ammo = 600;
                                                                    swatcop.Weapons.Select(copweap);
-                                                                   // The restored weapon gets 600 rounds, whatever it
-                                                                   // had before.
-                                                                   swatcop.Weapons.Current.Ammo = 600;
                                                                    Wait(1300);
                                                                   }
                                                                  }
@@ -140,8 +140,7 @@ namespace Bandits
                                                                    // Hands the cop back to normal behaviour and waits 5
                                                                    // seconds before releasing the flag, which spaces
                                                                    // out rocket shots. If the war ends or the cop dies
-                                                                   // first, the flag stays true until something else
-                                                                   // resets it.
+                                                                   // first, the flag is released when the tick ends.
                                                                    swatcop.BlockPermanentEvents = false;
                                                                    Wait(5000);
                                                                    swatrocketlauncher = false;
@@ -163,6 +162,7 @@ namespace Bandits
                         }
                     }
                     catch { }
+                    swatrocketlauncher = false;
                 }
             }
           }

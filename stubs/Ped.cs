@@ -202,7 +202,7 @@ namespace GTA
         internal readonly Dictionary<Weapon, int> ammo = new Dictionary<Weapon, int>();
         internal Weapon current = Weapon.Unarmed;
 
-        internal PedWeapon this[Weapon type] => new PedWeapon(this, type);
+        public PedWeapon this[Weapon type] => new PedWeapon(this, type);
         public PedWeapon Current => this[current];
         public PedWeapon Knife => this[Weapon.Melee_Knife];
         public PedWeapon BaseballBat => this[Weapon.Melee_BaseballBat];
@@ -225,11 +225,10 @@ namespace GTA
             current = Weapon.Unarmed;
         }
 
-        /// <summary>Takes the weapon in hand, giving it with no ammo if the ped has none.</summary>
+        /// <summary>Takes the weapon in hand if the ped has it.</summary>
         public void Select(Weapon type)
         {
-            if (!ammo.ContainsKey(type)) ammo[type] = 0;
-            current = type;
+            if (ammo.ContainsKey(type)) current = type;
         }
     }
 
@@ -253,9 +252,12 @@ namespace GTA
     {
         public int ModelIndex { get; private set; }
         public int TextureIndex { get; private set; }
+        /// <summary>Host-side: false for a model that has no other variant of this component, which ChangeIfValid then keeps.</summary>
+        public bool Changeable { get; set; } = true;
 
         public void ChangeIfValid(int model, int texture)
         {
+            if (!Changeable) return;
             ModelIndex = model;
             TextureIndex = texture;
         }

@@ -32,7 +32,7 @@ namespace GTA
         public Ped CreatePedOnSeat(VehicleSeat seat, Model model, RelationshipGroup group)
         {
             Ped ped = World.CreatePed(model, Position, group);
-            ped.WarpIntoVehicle(this, seat);
+            ped?.WarpIntoVehicle(this, seat);
             return ped;
         }
 
@@ -90,13 +90,20 @@ namespace GTA
         public void Delete() => World.blips.Remove(this);
     }
 
-    /// <summary>Combat behaviour for peds; the stand-in runs no AI, so it changes nothing.</summary>
+    /// <summary>Combat behaviour for peds; the stand-in runs no AI, so it changes nothing. A disposed one can't be applied.</summary>
     public class DecisionMaker
     {
+        bool disposed;
+
         public enum CombatTemplate { Standard, Cop, Assault }
 
         public static DecisionMaker LoadCombat(CombatTemplate template) => new DecisionMaker();
-        public void ApplyTo(Ped ped) { }
-        public void Dispose() { }
+
+        public void ApplyTo(Ped ped)
+        {
+            if (disposed) throw new System.ObjectDisposedException(nameof(DecisionMaker));
+        }
+
+        public void Dispose() => disposed = true;
     }
 }

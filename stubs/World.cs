@@ -38,10 +38,12 @@ namespace GTA
         internal static readonly List<Explosion> burning = new List<Explosion>();
         /// <summary>Every explosion since the world was made.</summary>
         public static readonly List<Explosion> Explosions = new List<Explosion>();
+        /// <summary>Host-side: models that can't be loaded; creating a ped, vehicle or object of one gives null.</summary>
+        public static readonly HashSet<Model> MissingModels = new HashSet<Model>();
 
         internal static void Reset()
         {
-            peds.Clear(); vehicles.Clear(); objects.Clear(); blips.Clear(); burning.Clear(); Explosions.Clear();
+            peds.Clear(); vehicles.Clear(); objects.Clear(); blips.Clear(); burning.Clear(); Explosions.Clear(); MissingModels.Clear();
         }
 
         public static Vector3 GetNextPositionOnStreet(Vector3 position) => new Vector3(position.X, position.Y, 0f);
@@ -49,6 +51,7 @@ namespace GTA
 
         public static Ped CreatePed(Model model, Vector3 position, RelationshipGroup group)
         {
+            if (MissingModels.Contains(model)) return null;
             var ped = new Ped(model, GetGroundPosition(position), group);
             peds.Add(ped);
             ScriptHost.Show("ped " + model + " (" + group + ") created at " + ped.Position);
@@ -57,6 +60,7 @@ namespace GTA
 
         public static Vehicle CreateVehicle(Model model, Vector3 position)
         {
+            if (MissingModels.Contains(model)) return null;
             var vehicle = new Vehicle(model, GetGroundPosition(position));
             vehicles.Add(vehicle);
             ScriptHost.Show("vehicle " + model + " created at " + vehicle.Position);
@@ -65,6 +69,7 @@ namespace GTA
 
         public static Object CreateObject(Model model, Vector3 position)
         {
+            if (MissingModels.Contains(model)) return null;
             var thing = new Object(model, position);
             objects.Add(thing);
             return thing;

@@ -51,5 +51,24 @@ namespace Bandits.Tests
             Explosion can = World.Explosions.First(e => e.Type == 6);
             Assert.InRange(can.Position.DistanceTo(bandit.Position), 0f, 3f);
         }
+
+        [Fact]
+        public void OpeningGoesOnWithoutTheOutfitTheCanOrTheBandit()
+        {
+            PlayerPed.Skin.Component.UpperBody.Changeable = false;
+            World.MissingModels.Add("cj_gas_canz");
+            StartWar();
+            Assert.True(Militant.on);
+            Assert.Equal(BlipColor.Yellow, RealBands.Bandsblip[0].Color);
+            Assert.Contains(World.Explosions, e => e.Type == 6 && e.Radius == 25f);
+
+            NewGame();
+            StartScripts();
+            foreach (string model in RealBands.pedsband) World.MissingModels.Add(model);
+            Press(Keys.K, 15000);
+            Assert.True(Militant.on);
+            Assert.Empty(RealBands.Bands);
+            Assert.Contains(World.Explosions, e => e.Type == 6 && e.Radius == 25f);
+        }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
@@ -118,6 +119,8 @@ namespace Bandits.Tests
         {
             StartWar();
             Ped militant = RealBands.Bands[1];
+            RealBands.Bands[2].Delete();
+            RealBands.Bands[3].Delete();
             PlayerPed.Damage(PlayerPed.Health, Weapon.Misc_AnyWeapon);
             ScriptHost.Run(100);
             Assert.False(RealBands.war);
@@ -131,7 +134,14 @@ namespace Bandits.Tests
         [Fact]
         public void SwatVanBringsFourOfficersToThePlayer()
         {
-            StartWar(10000);
+            World.MissingModels.UnionWith(new Model[] { "pstockade", "nstockade", "M_Y_Swat" });
+            StartWar(2000);
+            World.MissingModels.Remove("pstockade");
+            World.MissingModels.Remove("nstockade");
+            ScriptHost.Run(2000);
+            Assert.Empty(World.GetAllPeds("M_Y_Swat"));
+            World.MissingModels.Remove("M_Y_Swat");
+            ScriptHost.Run(10000);
             Vehicle van = RealBands3.SWAT1;
             Assert.InRange(van.Position.DistanceTo(PlayerPed.Position), 0f, 35f);
             Assert.Null(van.GetPedOnSeat(VehicleSeat.Driver));
@@ -168,6 +178,17 @@ namespace Bandits.Tests
             RunUntil(() => rocketeer.Weapons.Current.Type != Weapon.Heavy_RocketLauncher, 10000);
             Assert.Equal(weapons[rocketeer], (Weapon)rocketeer.Weapons.Current);
             Assert.Equal(600, rocketeer.Weapons.Current.Ammo);
+
+            // The war ends while the next rocket is out; the next war has rockets all the same.
+            RunUntil(() => World.GetAllPeds("M_Y_Swat").Any(p => p.Weapons.Current.Type == Weapon.Heavy_RocketLauncher), 40000);
+            PlayerPed.Damage(PlayerPed.Health, Weapon.Misc_AnyWeapon);
+            ScriptHost.Run(100);
+            Assert.False(RealBands.war);
+            PlayerPed.Health = 200;
+            Press(Keys.K);
+            Func<bool> firing = () => World.GetAllPeds("M_Y_Swat").Any(p => p.Task.Name == "FightAgainst" && RealBands.Bands.Contains((Ped)p.Task.Target));
+            RunUntil(firing, 40000);
+            Assert.True(firing());
         }
 
         [Fact]
