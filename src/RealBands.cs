@@ -85,21 +85,21 @@ namespace Bandits
         private void Options()
         {
             random = new Random();
-            general = new RectangleF((float)1, (float)1, (float)Game.Resolution.Width, (float)Game.Resolution.Height);
+            general = new RectangleF(1, 1, Game.Resolution.Width, Game.Resolution.Height);
             // The menu covers the middle 90% of the screen, leaving a 5% margin on each side; at
             // 1920x1080 that is 96,54 with size 1728x972.
-            SetupMenu = new RectangleF((float)Game.Resolution.Width * (float)0.05, (float)Game.Resolution.Height * (float)0.05, (float)Game.Resolution.Width * (float)0.9, (float)Game.Resolution.Height * (float)0.9);
-            SetupMenuTitle = new RectangleF((float)Game.Resolution.Width * (float)0.05, SetupMenu.Top + (float)12, (float)Game.Resolution.Width * (float)0.9, (float)50);
-            titlefont = new GTA.Font((float)30, FontScaling.Pixel);
+            SetupMenu = new RectangleF(Game.Resolution.Width * 0.05f, Game.Resolution.Height * 0.05f, Game.Resolution.Width * 0.9f, Game.Resolution.Height * 0.9f);
+            SetupMenuTitle = new RectangleF(Game.Resolution.Width * 0.05f, SetupMenu.Top + 12, Game.Resolution.Width * 0.9f, 50);
+            titlefont = new GTA.Font(30f, FontScaling.Pixel);
             // The confirm box is 260x100 centred on screen. The border rectangle below is 2 pixels
             // larger on every side and is drawn first so it shows as a frame.
-            SaveExit = new RectangleF((float)Game.Resolution.Width * (float)0.5 - (float)130, (float)Game.Resolution.Height * (float)0.5 - (float)50, (float)260, (float)100);
-            SaveExitBorders = new RectangleF((float)Game.Resolution.Width * (float)0.5 - (float)132, (float)Game.Resolution.Height * (float)0.5 - (float)52, (float)264, (float)104);
+            SaveExit = new RectangleF(Game.Resolution.Width * 0.5f - 130, Game.Resolution.Height * 0.5f - 50, 260, 100);
+            SaveExitBorders = new RectangleF(Game.Resolution.Width * 0.5f - 132, Game.Resolution.Height * 0.5f - 52, 264, 104);
             // The help text box sits directly under the title and the key line directly under it,
             // so moving the title moves both.
-            StartTheWarKey = new RectangleF((float)Game.Resolution.Width * (float)0.5 - (float)400, SetupMenuTitle.Bottom, (float)800, (float)340);
-            StartTheWarKey2 = new RectangleF((float)Game.Resolution.Width * (float)0.5 - (float)400, StartTheWarKey.Bottom, (float)800, (float)40);
-            generalfont = new GTA.Font((float)20, FontScaling.Pixel);
+            StartTheWarKey = new RectangleF(Game.Resolution.Width * 0.5f - 400, SetupMenuTitle.Bottom, 800, 340);
+            StartTheWarKey2 = new RectangleF(Game.Resolution.Width * 0.5f - 400, StartTheWarKey.Bottom, 800, 40);
+            generalfont = new GTA.Font(20f, FontScaling.Pixel);
             // Model names picked at random for each spawned militant.
             pedsband = new List<string> { "M_Y_GBik_Lo_02", "M_Y_GBik_Lo_01", "M_Y_GBik_Hi_02", "M_Y_GBik_Hi_01", "M_M_GBik_Lo_03" };
             Bands = new List<Ped>();
@@ -185,23 +185,23 @@ namespace Bandits
                 e.Graphics.DrawRectangle(SetupMenuTitle, Color.Transparent);
                 e.Graphics.DrawText("Example Mods - GTA IV Invasion of the Angels of Death 1.0", SetupMenuTitle, TextAlignment.Centre, Color.Gold, titlefont);
                 e.Graphics.DrawRectangle(StartTheWarKey, Color.Transparent);
-                e.Graphics.DrawText(Youtube, StartTheWarKey, TextAlignment.Centre, Color.FromArgb((byte)255, (byte)255, (byte)255, (byte)255), generalfont);
+                e.Graphics.DrawText(Youtube, StartTheWarKey, TextAlignment.Centre, Color.FromArgb(255, 255, 255, 255), generalfont);
                 e.Graphics.DrawRectangle(StartTheWarKey2, Color.Transparent);
-                e.Graphics.DrawText("Start The War Key: " + StartTheWar.ToString(), StartTheWarKey2, TextAlignment.Centre, Color.FromArgb((byte)255, (byte)255, (byte)255, (byte)255), generalfont);
+                e.Graphics.DrawText("Start The War Key: " + StartTheWar.ToString(), StartTheWarKey2, TextAlignment.Centre, Color.FromArgb(255, 255, 255, 255), generalfont);
                 if (saveexit)
                 {
                     e.Graphics.DrawRectangle(SaveExitBorders, Color.FromArgb(37, 39, 50));
                     e.Graphics.DrawRectangle(SaveExit, Color.Silver);
-                    e.Graphics.DrawText("Save and exit?", SaveExit, TextAlignment.Left, Color.FromArgb((byte)0, (byte)49, (byte)209), generalfont);
-                    e.Graphics.DrawText("Press NumPad8 to confirm.\nPress NumPad2 to cancel exit.", SaveExit, TextAlignment.Centre, Color.FromArgb((byte)255, (byte)196, (byte)0), generalfont);
+                    e.Graphics.DrawText("Save and exit?", SaveExit, TextAlignment.Left, Color.FromArgb(0, 49, 209), generalfont);
+                    e.Graphics.DrawText("Press NumPad8 to confirm.\nPress NumPad2 to cancel exit.", SaveExit, TextAlignment.Centre, Color.FromArgb(255, 196, 0), generalfont);
                 }
             }
             // The loss counters show only while a war is running. The lists are cleared when it
             // ends, so the counts restart from zero next time.
             if (war)
             {
-                e.Graphics.DrawText("Militant losses: " + DeadBands.Count.ToString(), (float)8, (float)8);
-                e.Graphics.DrawText("Defender losses: " + DeadCops.Count.ToString(), (float)8, (float)28);
+                e.Graphics.DrawText("Militant losses: " + DeadBands.Count.ToString(), 8f, 8f);
+                e.Graphics.DrawText("Defender losses: " + DeadCops.Count.ToString(), 8f, 28f);
             }
         }
         /// <summary>
@@ -221,7 +221,7 @@ namespace Bandits
                     {
                         Player.WantedLevel = 0;
                         Game.WantedMultiplier = 0f;
-                        Function.Call("SET_MAX_WANTED_LEVEL", new Parameter[] { 0 });
+                        Function.Call("SET_MAX_WANTED_LEVEL", 0);
                     }
                     if (Exists(Player.Character) && Militant.on)
                     {
@@ -249,7 +249,7 @@ namespace Bandits
                                             ped.Health = 500;
                                             ped.Armor = 1000;
                                         }
-                                        Function.Call("SET_CHAR_SHOOT_RATE", new Parameter[] { ped, 100 });
+                                        Function.Call("SET_CHAR_SHOOT_RATE", ped, 100);
                                         ped.Accuracy = 100;
                                         ped.RelationshipGroup = RelationshipGroup.Cop;
                                         ped.ChangeRelationship(RelationshipGroup.Criminal, Relationship.Hate);
@@ -317,7 +317,7 @@ namespace Bandits
                                             ped.ChangeRelationship(RelationshipGroup.Player, Relationship.Companion);
                                             ped.CantBeDamagedByRelationshipGroup(RelationshipGroup.Cop, true);
                                             ped.CantBeDamagedByRelationshipGroup(RelationshipGroup.Player, true);
-                                            Function.Call("SET_CHAR_SHOOT_RATE", new Parameter[] { ped, 100 });
+                                            Function.Call("SET_CHAR_SHOOT_RATE", ped, 100);
                                             ped.Accuracy = 100;
                                             ped.Task.FightAgainstHatedTargets(110f, -1);
                                         }
@@ -345,7 +345,7 @@ namespace Bandits
                                         vehicle.isRequiredForMission = false;
                                         vehicle.NoLongerNeeded();
                                     }
-                                    if (vehicle.isRequiredForMission && Function.Call<bool>("IS_EXPLOSION_IN_SPHERE", new Parameter[] { -1, vehicle.Position.X, vehicle.Position.Y, vehicle.Position.Z, 5f }))
+                                    if (vehicle.isRequiredForMission && Function.Call<bool>("IS_EXPLOSION_IN_SPHERE", -1, vehicle.Position.X, vehicle.Position.Y, vehicle.Position.Z, 5f))
                                     {
                                         if (!swatexpl.Contains(vehicle))
                                             swatexpl.Add(vehicle);
@@ -435,7 +435,7 @@ namespace Bandits
                                     DeadBands.Clear();
                                     DeadCops.Clear();
                                     Game.WantedMultiplier = 1f;
-                                    Function.Call("SET_MAX_WANTED_LEVEL", new Parameter[] { 6 });
+                                    Function.Call("SET_MAX_WANTED_LEVEL", 6);
                                     Player.MaxArmor = 100;
 
                                     // Retries the full scan until it finishes without an
@@ -487,7 +487,7 @@ namespace Bandits
                                     DeadBands.Clear();
                                     DeadCops.Clear();
                                     Game.WantedMultiplier = 1f;
-                                    Function.Call("SET_MAX_WANTED_LEVEL", new Parameter[] { 6 });
+                                    Function.Call("SET_MAX_WANTED_LEVEL", 6);
                                     Player.MaxArmor = 100;
 
                                     while (true)
@@ -642,7 +642,7 @@ namespace Bandits
                                 // Shoot rate is 50 to 89 because the upper bound of Next is
                                 // exclusive, so militants fire slower than allies, which are set
                                 // to 100.
-                                Function.Call("SET_CHAR_SHOOT_RATE", new Parameter[] { newped, random.Next(50, 90) });
+                                Function.Call("SET_CHAR_SHOOT_RATE", newped, random.Next(50, 90));
                                 newped.SenseRange = 110f;
                                 newped.Task.FightAgainstHatedTargets(90f, -1);
                                 newped.Task.AlwaysKeepTask = true;
@@ -665,17 +665,17 @@ namespace Bandits
             if (mess)
             {
                 e.Graphics.DrawRectangle(general, Color.Transparent);
-                e.Graphics.DrawText("SOS! Liberty City is overrun by militants!", general, TextAlignment.Centre, Color.FromArgb((byte)255, (byte)255, (byte)255, (byte)255));
+                e.Graphics.DrawText("SOS! Liberty City is overrun by militants!", general, TextAlignment.Centre, Color.FromArgb(255, 255, 255, 255));
             }
             if (Victory)
             {
                 e.Graphics.DrawRectangle(general, Color.Transparent);
-                e.Graphics.DrawText("Victory! All militants have been eliminated!", general, TextAlignment.Centre, Color.FromArgb((byte)255, (byte)255, (byte)255, (byte)255));
+                e.Graphics.DrawText("Victory! All militants have been eliminated!", general, TextAlignment.Centre, Color.FromArgb(255, 255, 255, 255));
             }
             if (PlayerIsDead)
             {
                 e.Graphics.DrawRectangle(general, Color.Transparent);
-                e.Graphics.DrawText("Niko died during the war.", general, TextAlignment.Centre, Color.FromArgb((byte)255, (byte)255, (byte)255, (byte)255));
+                e.Graphics.DrawText("Niko died during the war.", general, TextAlignment.Centre, Color.FromArgb(255, 255, 255, 255));
             }
         }
     }

@@ -58,7 +58,7 @@ namespace Bandits
                                     {
                                         // Cruise speed is random from 60 to 149, since the upper
                                         // bound of Random.Next is exclusive.
-                                        RealBands.Bands[i].Task.CruiseWithVehicle(RealBands.Bands[i].CurrentVehicle, Convert.ToSingle(RealBands.random.Next((60), (150))), false);
+                                        RealBands.Bands[i].Task.CruiseWithVehicle(RealBands.Bands[i].CurrentVehicle, RealBands.random.Next(60, 150), false);
                                     }
                                     BandsinCar.Add(RealBands.Bands[i]); //add
                                 }
