@@ -49,7 +49,7 @@ namespace Bandits
                             Player.Skin.Component.UpperBody.ChangeIfValid(12, 0);
                             Wait(10);
                         }
-                        for (int tries = 0; tries < 100 && (Player.Skin.Component.LowerBody.ModelIndex != 7 || !(Player.Skin.Component.LowerBody.TextureIndex == 1)); tries++)
+                        for (int tries = 0; tries < 100 && (Player.Skin.Component.LowerBody.ModelIndex != 7 || Player.Skin.Component.LowerBody.TextureIndex != 1); tries++)
                         {
                             Player.Skin.Component.LowerBody.ChangeIfValid(7, 1);
                             Wait(10);
@@ -221,7 +221,7 @@ namespace Bandits
                             // later.
                             if (Exists(bandit) && Exists(explosive) && explosive.isAttachedSomewhere)
                             {
-                                if (!(!bandit.HasBeenDamagedBy(Weapon.Misc_AnyWeapon) && bandit.Health >= 400) || bandit.Armor < 100)
+                                if (bandit.HasBeenDamagedBy(Weapon.Misc_AnyWeapon) || bandit.Health < 400 || bandit.Armor < 100)
                                 {
                                     explosive.Detach();
                                     Wait(100);
