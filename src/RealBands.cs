@@ -52,8 +52,8 @@ namespace Bandits
         public RectangleF SetupMenu;
         public RectangleF SetupMenuTitle;
         public GTA.Font titlefont;
+        public RectangleF SetupMenuHelp;
         public RectangleF StartTheWarKey;
-        public RectangleF StartTheWarKey2;
         public RectangleF SaveExit;
         public RectangleF SaveExitBorders;
         public GTA.Font generalfont;
@@ -97,8 +97,8 @@ namespace Bandits
             SaveExitBorders = new RectangleF(Game.Resolution.Width * 0.5f - 132, Game.Resolution.Height * 0.5f - 52, 264, 104);
             // The help text box sits directly under the title and the key line directly under it,
             // so moving the title moves both.
-            StartTheWarKey = new RectangleF(Game.Resolution.Width * 0.5f - 400, SetupMenuTitle.Bottom, 800, 340);
-            StartTheWarKey2 = new RectangleF(Game.Resolution.Width * 0.5f - 400, StartTheWarKey.Bottom, 800, 40);
+            SetupMenuHelp = new RectangleF(Game.Resolution.Width * 0.5f - 400, SetupMenuTitle.Bottom, 800, 340);
+            StartTheWarKey = new RectangleF(Game.Resolution.Width * 0.5f - 400, SetupMenuHelp.Bottom, 800, 40);
             generalfont = new GTA.Font(20f, FontScaling.Pixel);
             // Model names picked at random for each spawned militant.
             pedsband = new List<string> { "M_Y_GBik_Lo_02", "M_Y_GBik_Lo_01", "M_Y_GBik_Hi_02", "M_Y_GBik_Hi_01", "M_M_GBik_Lo_03" };
@@ -184,10 +184,10 @@ namespace Bandits
                 e.Graphics.DrawRectangle(SetupMenu, Color.FromArgb(0, 84, 218));
                 e.Graphics.DrawRectangle(SetupMenuTitle, Color.Transparent);
                 e.Graphics.DrawText("Example Mods - GTA IV Invasion of the Angels of Death 1.0", SetupMenuTitle, TextAlignment.Centre, Color.Gold, titlefont);
+                e.Graphics.DrawRectangle(SetupMenuHelp, Color.Transparent);
+                e.Graphics.DrawText(Youtube, SetupMenuHelp, TextAlignment.Centre, Color.FromArgb(255, 255, 255, 255), generalfont);
                 e.Graphics.DrawRectangle(StartTheWarKey, Color.Transparent);
-                e.Graphics.DrawText(Youtube, StartTheWarKey, TextAlignment.Centre, Color.FromArgb(255, 255, 255, 255), generalfont);
-                e.Graphics.DrawRectangle(StartTheWarKey2, Color.Transparent);
-                e.Graphics.DrawText("Start The War Key: " + StartTheWar.ToString(), StartTheWarKey2, TextAlignment.Centre, Color.FromArgb(255, 255, 255, 255), generalfont);
+                e.Graphics.DrawText("Start The War Key: " + StartTheWar.ToString(), StartTheWarKey, TextAlignment.Centre, Color.FromArgb(255, 255, 255, 255), generalfont);
                 if (saveexit)
                 {
                     e.Graphics.DrawRectangle(SaveExitBorders, Color.FromArgb(37, 39, 50));

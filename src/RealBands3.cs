@@ -16,7 +16,7 @@ namespace Bandits
         /// Static, so only the most recent van is tracked; when a new one spawns, the old one is no
         /// longer tracked here.
         /// </summary>
-        public static Vehicle SWAT1;
+        public static Vehicle SwatVan;
         public RealBands3()
         {
             Tick += First;
@@ -51,23 +51,23 @@ namespace Bandits
                     }
                     try
                     {
-                        foreach (Ped peds in World.GetAllPeds())
+                        foreach (Ped ped in World.GetAllPeds())
                         {
                             // Criminals are excluded, so bandits stay pinned. Other mission peds
                             // more than 70 units away are released so the ped count does not keep
                             // growing.
-                            if (Exists(peds) && peds != Player.Character && peds.RelationshipGroup != RelationshipGroup.Criminal && peds.isRequiredForMission)
+                            if (Exists(ped) && ped != Player.Character && ped.RelationshipGroup != RelationshipGroup.Criminal && ped.isRequiredForMission)
                             {
-                                if (peds.isAliveAndWell && peds.Position.DistanceTo(Player.Character.Position) > 70.0f)
+                                if (ped.isAliveAndWell && ped.Position.DistanceTo(Player.Character.Position) > 70.0f)
                                 {
-                                    peds.isRequiredForMission = false;
-                                    peds.NoLongerNeeded();
+                                    ped.isRequiredForMission = false;
+                                    ped.NoLongerNeeded();
                                 }
                                 // Mission peds on this side are put out when they catch fire from
                                 // the Molotovs in the fight.
-                                if (peds.isOnFire || peds.HasBeenDamagedBy(Weapon.Thrown_Molotov))
+                                if (ped.isOnFire || ped.HasBeenDamagedBy(Weapon.Thrown_Molotov))
                                 {
-                                    Function.Call("EXTINGUISH_CHAR_FIRE", peds);
+                                    Function.Call("EXTINGUISH_CHAR_FIRE", ped);
                                 }
                             }
                         }
@@ -79,7 +79,7 @@ namespace Bandits
                     if (!Exists(Player.Character)) return;
                     // A van spawns when none is tracked or fewer than 8 officers exist. Each van
                     // brings 4 officers.
-                    if (!Exists(SWAT1) || cops.Length < 8)
+                    if (!Exists(SwatVan) || cops.Length < 8)
                     {
                         Vector3 position = World.GetNextPositionOnStreet(Player.Character.Position.Around(120.0f));
                         // Point about 120 units out; it is used only when more than 80 units away
@@ -89,34 +89,34 @@ namespace Bandits
                             switch (RealBands.random.Next(2))
                             {
                                 case 0:
-                                    SWAT1 = World.CreateVehicle("pstockade", position);
+                                    SwatVan = World.CreateVehicle("pstockade", position);
                                     break;
                                 case 1:
-                                    SWAT1 = World.CreateVehicle("nstockade", position);
+                                    SwatVan = World.CreateVehicle("nstockade", position);
                                     break;
                                 default:
-                                    SWAT1 = World.CreateVehicle("pstockade", position);
+                                    SwatVan = World.CreateVehicle("pstockade", position);
                                     break;
                             }
-                            while (SWAT1 != null && !Exists(SWAT1))
+                            while (SwatVan != null && !Exists(SwatVan))
                             {
                                 Wait(10);
                             }
-                            if (!Exists(SWAT1) || SWAT1 == null) return;
+                            if (!Exists(SwatVan) || SwatVan == null) return;
                             // Raises van health well above normal so it survives the explosions.
-                            SWAT1.Health += 50000;
+                            SwatVan.Health += 50000;
                             // MakeProofTo's third flag is set, so the van is proof to that one
                             // type of damage.
-                            SWAT1.MakeProofTo(false, false, true, false, false);
-                            SWAT1.isRequiredForMission = true;
-                            SWAT1.SirenActive = true; SWAT1.AllowSirenWithoutDriver = true;
-                            SWAT1.PlaceOnNextStreetProperly();
-                            NewCop = SWAT1.CreatePedOnSeat(VehicleSeat.Driver, "M_Y_Swat", RelationshipGroup.Cop);
+                            SwatVan.MakeProofTo(false, false, true, false, false);
+                            SwatVan.isRequiredForMission = true;
+                            SwatVan.SirenActive = true; SwatVan.AllowSirenWithoutDriver = true;
+                            SwatVan.PlaceOnNextStreetProperly();
+                            NewCop = SwatVan.CreatePedOnSeat(VehicleSeat.Driver, "M_Y_Swat", RelationshipGroup.Cop);
                             while (NewCop != null && !Exists(NewCop))
                             {
                                 Wait(10);
                             }
-                            if (!Exists(SWAT1) || !Exists(NewCop) || NewCop == null) return;
+                            if (!Exists(SwatVan) || !Exists(NewCop) || NewCop == null) return;
                             NewCop.RelationshipGroup = RelationshipGroup.Cop;
                             NewCop.ChangeRelationship(RelationshipGroup.Criminal, Relationship.Hate);
                             NewCop.ChangeRelationship(RelationshipGroup.Player, Relationship.Companion);
@@ -140,12 +140,12 @@ namespace Bandits
                             // Each seat gets the same setup; only the weapon mix changes. Rear
                             // seats get an M4 two times in three, a sniper rifle one time in
                             // three.
-                            NewCop = SWAT1.CreatePedOnSeat(VehicleSeat.LeftRear, "M_Y_Swat", RelationshipGroup.Cop);
+                            NewCop = SwatVan.CreatePedOnSeat(VehicleSeat.LeftRear, "M_Y_Swat", RelationshipGroup.Cop);
                             while (NewCop != null && !Exists(NewCop))
                             {
                                 Wait(10);
                             }
-                            if (!Exists(SWAT1) || !Exists(NewCop) || NewCop == null) { Copmaker.Dispose(); return; }
+                            if (!Exists(SwatVan) || !Exists(NewCop) || NewCop == null) { Copmaker.Dispose(); return; }
                             NewCop.RelationshipGroup = RelationshipGroup.Cop;
                             NewCop.ChangeRelationship(RelationshipGroup.Criminal, Relationship.Hate);
                             NewCop.ChangeRelationship(RelationshipGroup.Player, Relationship.Companion);
@@ -176,12 +176,12 @@ namespace Bandits
                                     break;
                             }
                             NewCop.Task.AlwaysKeepTask = true;
-                            NewCop = SWAT1.CreatePedOnSeat(VehicleSeat.RightRear, "M_Y_Swat", RelationshipGroup.Cop);
+                            NewCop = SwatVan.CreatePedOnSeat(VehicleSeat.RightRear, "M_Y_Swat", RelationshipGroup.Cop);
                             while (NewCop != null && !Exists(NewCop))
                             {
                                 Wait(10);
                             }
-                            if (!Exists(SWAT1) || !Exists(NewCop) || NewCop == null) { Copmaker.Dispose(); return; }
+                            if (!Exists(SwatVan) || !Exists(NewCop) || NewCop == null) { Copmaker.Dispose(); return; }
                             NewCop.RelationshipGroup = RelationshipGroup.Cop;
                             NewCop.ChangeRelationship(RelationshipGroup.Criminal, Relationship.Hate);
                             NewCop.ChangeRelationship(RelationshipGroup.Player, Relationship.Companion);
@@ -212,12 +212,12 @@ namespace Bandits
                                     break;
                             }
                             NewCop.Task.AlwaysKeepTask = true;
-                            NewCop = SWAT1.CreatePedOnSeat(VehicleSeat.RightFront, "M_Y_Swat", RelationshipGroup.Cop);
+                            NewCop = SwatVan.CreatePedOnSeat(VehicleSeat.RightFront, "M_Y_Swat", RelationshipGroup.Cop);
                             while (NewCop != null && !Exists(NewCop))
                             {
                                 Wait(10);
                             }
-                            if (!Exists(SWAT1) || !Exists(NewCop) || NewCop == null) { Copmaker.Dispose(); return; }
+                            if (!Exists(SwatVan) || !Exists(NewCop) || NewCop == null) { Copmaker.Dispose(); return; }
                             NewCop.RelationshipGroup = RelationshipGroup.Cop;
                             NewCop.ChangeRelationship(RelationshipGroup.Criminal, Relationship.Hate);
                             NewCop.ChangeRelationship(RelationshipGroup.Player, Relationship.Companion);
@@ -252,47 +252,47 @@ namespace Bandits
                             // Gives the crew time to settle before the driver is told to head to a
                             // point within 20 units of the player at speed 30.
                             Wait(3000);
-                            if (!Exists(SWAT1)) return;
+                            if (!Exists(SwatVan)) return;
                             if (!Exists(Player.Character)) return;
-                            if (Exists(SWAT1) && Exists(SWAT1.GetPedOnSeat(VehicleSeat.Driver)))
+                            if (Exists(SwatVan) && Exists(SwatVan.GetPedOnSeat(VehicleSeat.Driver)))
                             {
-                                SWAT1.GetPedOnSeat(VehicleSeat.Driver).Task.DriveTo(Player.Character.Position.Around(20), 30, false);
+                                SwatVan.GetPedOnSeat(VehicleSeat.Driver).Task.DriveTo(Player.Character.Position.Around(20), 30, false);
                             }
                         }
                     }
                     // Once the van is within 35 units, it is slowed by 1 per 10 ms down to 5, then
                     // the crew gets out. This can happen again on later ticks while it stays
                     // close.
-                    if (Exists(Player.Character) && Exists(SWAT1) && (SWAT1.Position.DistanceTo(Player.Character.Position) < 35))
+                    if (Exists(Player.Character) && Exists(SwatVan) && (SwatVan.Position.DistanceTo(Player.Character.Position) < 35))
                     {
-                        if (Exists(SWAT1.GetPedOnSeat(VehicleSeat.Driver)))
+                        if (Exists(SwatVan.GetPedOnSeat(VehicleSeat.Driver)))
                         {
-                            while (Exists(SWAT1) && SWAT1.Speed > 5.0f)
+                            while (Exists(SwatVan) && SwatVan.Speed > 5.0f)
                             {
-                                SWAT1.Speed -= 1.0f;
+                                SwatVan.Speed -= 1.0f;
                                 Wait(10);
                             }
-                            if (Exists(SWAT1) && Exists(SWAT1.GetPedOnSeat(VehicleSeat.Driver)))
+                            if (Exists(SwatVan) && Exists(SwatVan.GetPedOnSeat(VehicleSeat.Driver)))
                             {
-                                Ped cop = SWAT1.GetPedOnSeat(VehicleSeat.Driver);
+                                Ped cop = SwatVan.GetPedOnSeat(VehicleSeat.Driver);
                                 cop.Task.LeaveVehicle();
                                 Wait(100);
                             }
-                            if (Exists(SWAT1) && Exists(SWAT1.GetPedOnSeat(VehicleSeat.RightFront)))
+                            if (Exists(SwatVan) && Exists(SwatVan.GetPedOnSeat(VehicleSeat.RightFront)))
                             {
-                                Ped cop2 = SWAT1.GetPedOnSeat(VehicleSeat.RightFront);
+                                Ped cop2 = SwatVan.GetPedOnSeat(VehicleSeat.RightFront);
                                 cop2.Task.LeaveVehicle();
                                 Wait(50);
                             }
-                            if (Exists(SWAT1) && Exists(SWAT1.GetPedOnSeat(VehicleSeat.RightRear)))
+                            if (Exists(SwatVan) && Exists(SwatVan.GetPedOnSeat(VehicleSeat.RightRear)))
                             {
-                                Ped cop3 = SWAT1.GetPedOnSeat(VehicleSeat.RightRear);
+                                Ped cop3 = SwatVan.GetPedOnSeat(VehicleSeat.RightRear);
                                 cop3.Task.LeaveVehicle();
                                 Wait(90);
                             }
-                            if (Exists(SWAT1) && Exists(SWAT1.GetPedOnSeat(VehicleSeat.LeftRear)))
+                            if (Exists(SwatVan) && Exists(SwatVan.GetPedOnSeat(VehicleSeat.LeftRear)))
                             {
-                                Ped cop4 = SWAT1.GetPedOnSeat(VehicleSeat.LeftRear);
+                                Ped cop4 = SwatVan.GetPedOnSeat(VehicleSeat.LeftRear);
                                 cop4.Task.LeaveVehicle();
                                 Wait(90);
                             }

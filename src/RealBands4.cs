@@ -58,22 +58,22 @@ namespace Bandits
                                                // The flag ends up set by the last ped scanned
                                                // within 20 units of the band, so the outcome
                                                // depends on the order GetPeds returns them in.
-                                               foreach (Ped band in World.GetPeds(RealBands.Bands[i].Position, 20f))
+                                               foreach (Ped ped in World.GetPeds(RealBands.Bands[i].Position, 20f))
                                                 {
-                                                    if (Exists(band))
+                                                    if (Exists(ped))
                                                     {
-                                                        if (band.RelationshipGroup == RelationshipGroup.Criminal)
+                                                        if (ped.RelationshipGroup == RelationshipGroup.Criminal)
                                                         {
                                                             swatrocketlauncher = true;
                                                         }
-                                                        if (band.RelationshipGroup != RelationshipGroup.Criminal)
+                                                        if (ped.RelationshipGroup != RelationshipGroup.Criminal)
                                                         {
                                                             swatrocketlauncher = false;
                                                         }
                                                     }
                                                     // A ped that no longer exists also arms the
                                                     // launcher.
-                                                    if (!Exists(band))
+                                                    if (!Exists(ped))
                                                     {
                                                         swatrocketlauncher = true;
                                                     }

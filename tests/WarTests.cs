@@ -142,7 +142,7 @@ namespace Bandits.Tests
             Assert.Empty(World.GetAllPeds("M_Y_Swat"));
             World.MissingModels.Remove("M_Y_Swat");
             ScriptHost.Run(10000);
-            Vehicle van = RealBands3.SWAT1;
+            Vehicle van = RealBands3.SwatVan;
             Assert.InRange(van.Position.DistanceTo(PlayerPed.Position), 0f, 35f);
             Assert.Null(van.GetPedOnSeat(VehicleSeat.Driver));
             Ped[] crew = World.GetAllPeds("M_Y_Swat").Where(p => !p.isInVehicle()).ToArray();
