@@ -128,10 +128,9 @@ namespace Bandits
                             NewCop.Armor = 1000;
                             Function.Call("SET_CHAR_SHOOT_RATE", NewCop, 100);
                             NewCop.Accuracy = 100;
-                            DecisionMaker Copmaker;
                             // One combat decision maker is loaded, applied to all four officers
                             // and disposed once, after the last or when the crew is cut short.
-                            Copmaker = DecisionMaker.LoadCombat(DecisionMaker.CombatTemplate.Cop);
+                            DecisionMaker Copmaker = DecisionMaker.LoadCombat(DecisionMaker.CombatTemplate.Cop);
                             Copmaker.ApplyTo(NewCop);
                             NewCop.Weapons.RemoveAll();
                             NewCop.Weapons.DesertEagle.Ammo = 1500;
@@ -274,26 +273,22 @@ namespace Bandits
                             }
                             if (Exists(SwatVan) && Exists(SwatVan.GetPedOnSeat(VehicleSeat.Driver)))
                             {
-                                Ped cop = SwatVan.GetPedOnSeat(VehicleSeat.Driver);
-                                cop.Task.LeaveVehicle();
+                                SwatVan.GetPedOnSeat(VehicleSeat.Driver).Task.LeaveVehicle();
                                 Wait(100);
                             }
                             if (Exists(SwatVan) && Exists(SwatVan.GetPedOnSeat(VehicleSeat.RightFront)))
                             {
-                                Ped cop2 = SwatVan.GetPedOnSeat(VehicleSeat.RightFront);
-                                cop2.Task.LeaveVehicle();
+                                SwatVan.GetPedOnSeat(VehicleSeat.RightFront).Task.LeaveVehicle();
                                 Wait(50);
                             }
                             if (Exists(SwatVan) && Exists(SwatVan.GetPedOnSeat(VehicleSeat.RightRear)))
                             {
-                                Ped cop3 = SwatVan.GetPedOnSeat(VehicleSeat.RightRear);
-                                cop3.Task.LeaveVehicle();
+                                SwatVan.GetPedOnSeat(VehicleSeat.RightRear).Task.LeaveVehicle();
                                 Wait(90);
                             }
                             if (Exists(SwatVan) && Exists(SwatVan.GetPedOnSeat(VehicleSeat.LeftRear)))
                             {
-                                Ped cop4 = SwatVan.GetPedOnSeat(VehicleSeat.LeftRear);
-                                cop4.Task.LeaveVehicle();
+                                SwatVan.GetPedOnSeat(VehicleSeat.LeftRear).Task.LeaveVehicle();
                                 Wait(90);
                             }
                         }
